@@ -10,6 +10,8 @@ using System.Windows.Media.Imaging;
 using System.Windows.Media.Effects;
 using PerlinNoiseShader;
 using VoxelSpacing.Shader;
+using NoiseBlender = PerlinNoiseShader.NoiseBlender;
+using ImprovedNoise2D = PerlinNoiseShader.ImprovedNoise2D;
 
 namespace VoxelSpacing
 {

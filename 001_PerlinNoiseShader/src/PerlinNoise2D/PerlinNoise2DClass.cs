@@ -317,19 +317,19 @@ namespace PerlinNoiseShader.PerlinNoise2D {
 			// The later branches overwrite tileState, so when both axes tile the full state
 			// applies.
 			if( tileableX ) {
-				tileState = absolute ? TileableEffect.state.doubleHAbs : TileableEffect.state.doubleH;
+				tileState = absolute ? TileableEffect.state.singleAbsX : TileableEffect.state.singleX;
 				noise( freqXY, new Size( thisXOffset, 0 ), false, oWriteableBitmap2 );
 				oImageBrush2.ImageSource = oWriteableBitmap2;
 			}
 
 			if( tileableY ) {
-				tileState = absolute ? TileableEffect.state.doubleVAbs : TileableEffect.state.doubleV;
+				tileState = absolute ? TileableEffect.state.singleAbsY : TileableEffect.state.singleY;
 				noise( freqXY, new Size( 0, thisYOffset ), false, oWriteableBitmap3 );
 				oImageBrush3.ImageSource = oWriteableBitmap3;
 			}
 
 			if( tileableX && tileableY ) {
-				tileState = absolute ? TileableEffect.state.fullAbs : TileableEffect.state.full;
+				tileState = absolute ? TileableEffect.state.singleAbs : TileableEffect.state.single;
 				noise( freqXY, new Size( thisXOffset, thisYOffset ), false, oWriteableBitmap4 );
 				oImageBrush4.ImageSource = oWriteableBitmap4;
 			}
