@@ -135,6 +135,18 @@ namespace Tests
         }
 
         [Fact]
+        public void PlasmaLensStaysInsideThePicture()
+        {
+            host.Run("select myTabControl 4");
+            for (int i = 0; i < 7000; i++)
+            {
+                Assert.Equal("1 frames", host.Run("frames 1"));
+                Assert.InRange(Field<int>("posX"), 0, 300 - 140);
+                Assert.InRange(Field<int>("posY"), 0, 300 - 140);
+            }
+        }
+
+        [Fact]
         public void PauseStopsTheAnimationAndPlayRestartsIt()
         {
             Assert.EndsWith("Content=Play Visibility=Visible", host.Run("click playButton"));

@@ -1279,13 +1279,6 @@ namespace PerlinNoiseShader
                         posX += deltaX;
                         posY += deltaY;
 
-                        // Reverses when the next step would take the lens past either edge, which
-                        // keeps the row copies below inside the 300x300 buffer.
-                        if (posX + deltaX < 0 || posX + diameter + deltaX >= 300)
-                        {
-                            deltaX = -deltaX;
-                        }
-
                         // Alternates 3 and 4 while keeping the sign, so X and Y move at different
                         // rates.
                         if (deltaX == 3)
@@ -1303,6 +1296,13 @@ namespace PerlinNoiseShader
                         else
                         {
                             deltaX = -3;
+                        }
+
+                        // Reverses when the next step would take the lens past either edge, which
+                        // keeps the row copies below inside the 300x300 buffer.
+                        if (posX + deltaX < 0 || posX + diameter + deltaX >= 300)
+                        {
+                            deltaX = -deltaX;
                         }
 
                         if (posY + deltaY < 0 || posY + diameter + deltaY >= 300)
