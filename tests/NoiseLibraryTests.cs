@@ -22,7 +22,7 @@ namespace Tests
             return ((WriteableBitmap)((ImageBrush)brush).ImageSource).Pixels;
         }
 
-        [Fact]
+        [Fact, Trait("Job", "15")]
         public void PermutationTableIsSeededAndPairsEachEntryWithTheNext()
         {
             int[] p = Pixels(new ImprovedNoiseClass(7).pImageBrush);
@@ -36,7 +36,7 @@ namespace Tests
             }
         }
 
-        [Fact]
+        [Fact, Trait("Job", "15")]
         public void ImprovedNoiseHandsItsGradientTablesAndScaledParametersToTheShader()
         {
             ImprovedNoiseClass noise = new ImprovedNoiseClass(3);
@@ -61,7 +61,7 @@ namespace Tests
             }
         }
 
-        [Fact]
+        [Fact, Trait("Job", "15")]
         public void PerlinNoiseWrapsItsOffsetByThePeriodAndHalvesSignedAmplitude()
         {
             PerlinNoise2DClass noise = new PerlinNoise2DClass(5);
@@ -76,7 +76,7 @@ namespace Tests
             Assert.Equal(0.5f, effect.amplitude);
         }
 
-        [Fact]
+        [Fact, Trait("Job", "15")]
         public void BlenderRejectsBadOctaveCountsAndArrayLengths()
         {
             NoiseBlenderClass blender = new NoiseBlenderClass();
@@ -95,7 +95,7 @@ namespace Tests
             Assert.Equal(-1, blender.currentSeed);
         }
 
-        [Fact]
+        [Fact, Trait("Job", "15")]
         public void BlenderTurbulenceHalvesAmplitudeEachOctaveAndReseedsOnANewSeed()
         {
             NoiseBlenderClass blender = new NoiseBlenderClass();
@@ -119,7 +119,7 @@ namespace Tests
             Assert.IsType<Simplex2DShaderEffect>(element.Effect);
         }
 
-        [Fact]
+        [Fact, Trait("Job", "16")]
         public void ClassicNoiseIsZeroOnTheLatticeAndContinuousAcrossCells()
         {
             ClassicNoise noise = new ClassicNoise(11);
@@ -141,7 +141,7 @@ namespace Tests
             Assert.NotEqual(0, noise.noise(2.3, 4.6, 1.2));
         }
 
-        [Fact]
+        [Fact, Trait("Job", "17")]
         public void MatrixRotatesAboutANormalisedAxisAndComposesInOrder()
         {
             Matrix3d z = new Matrix3d();
@@ -165,7 +165,7 @@ namespace Tests
             Assert.Equal(x.m12, x.getMatrix3D().M23);
         }
 
-        [Fact]
+        [Fact, Trait("Job", "17")]
         public void VectorCrossIsRightHandedAndNormaliseGivesUnitLength()
         {
             Vector3d c = new Vector3d(1, 0, 0).cross(new Vector3d(0, 1, 0));

@@ -23,7 +23,7 @@ namespace Tests
             return Field<Ellipse[]>("aEllipse")[i];
         }
 
-        [Fact]
+        [Fact, Trait("Job", "8")]
         public void StartMapsTheSpherePlanesAndBuildsTheLitFirstSphere()
         {
             // Row 220 is the equator and column 0 longitude 0: x = 2 * 0.01325 * 220 = 5.83 and
@@ -42,7 +42,7 @@ namespace Tests
             Assert.Equal(1, lit.rotMatrix.m22);
         }
 
-        [Fact]
+        [Fact, Trait("Job", "9")]
         public void OtherSpheresAreBuiltOnFirstViewAndKept()
         {
             Assert.Null(Inside.Bitmap(host, "myImage4"));
@@ -58,7 +58,7 @@ namespace Tests
             Assert.Same(sphere, Inside.Bitmap(host, "myImage4"));
         }
 
-        [Fact]
+        [Fact, Trait("Job", "10")]
         public void DragTurnsTheSelectedSphereUntilThePointerLeaves()
         {
             host.Run("select TabControl1 2");
@@ -79,7 +79,7 @@ namespace Tests
             Assert.Equal(m.m02, Field<SphereMappingEffect[]>("aSphereMappingEffect")[2].rotMatrix.m02);
         }
 
-        [Fact]
+        [Fact, Trait("Job", "11")]
         public void LightCheckBoxSwitchesTheSphereEffect()
         {
             Assert.EndsWith("IsChecked=False Visibility=Visible", host.Run("click checkBox1"));
