@@ -47,8 +47,8 @@ namespace Tests
             Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight Application bad 'value' in C:\\dir", Report(project, "frames 1"));
 
             Plugin voxel = new Plugin("VoxelSpacing");
-            Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight Application Object reference not set", Report(voxel, "key Up"));
-            Assert.Equal("", Report(voxel, "frames 5", "key Up"));
+            CompositionTarget.Rendering += Throw;
+            Assert.StartsWith("throw new Error(\"Unhandled Error in Silverlight Application bad 'value' in C:\\dir", Report(voxel, "frames 1"));
         }
     }
 }

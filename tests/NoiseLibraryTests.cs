@@ -5,7 +5,9 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using PerlinNoiseShader;
+using PerlinNoiseShader.DisplacementMapFilter;
 using PerlinNoiseShader.ImprovedNoise;
+using PerlinNoiseShader.ImprovedNoise2D;
 using PerlinNoiseShader.NoiseBlender;
 using PerlinNoiseShader.PerlinNoise2D;
 using PerlinNoiseShader.Simplex2D;
@@ -117,6 +119,84 @@ namespace Tests
             // One octave is drawn by the generator itself.
             blender.simplexTurbulence(new Size(0.1, 0.1), 1, 7, null, 1, 0.5f, false, Black, White, target);
             Assert.IsType<Simplex2DShaderEffect>(element.Effect);
+        }
+
+        [Fact, Trait("Job", "15")]
+        public void PlainAndCosineBlendsOfOneShapeEachBlendTheLayersJustDrawn()
+        {
+            NoiseBlenderClass blender = new NoiseBlenderClass();
+            Rectangle element = new Rectangle();
+            blender.customUIElement = element;
+            WriteableBitmap target = new WriteableBitmap(16, 16);
+            Size[] freq = { new Size(0.1, 0.1), new Size(0.2, 0.2) };
+            Size[] offsets = new Size[2];
+            float[] amplitudes = { 1, 0.5f };
+
+            blender.noises(freq, 2, 1, offsets, amplitudes, 1, new Point(1, 1), 0, false, Black, White, target);
+            blender.noises(freq, 2, 1, offsets, amplitudes, false, false, Black, White, target);
+            NoiseBlenderEffect plain = Assert.IsType<NoiseBlenderEffect>(element.Effect);
+            Assert.Same(Inside.Field<ImageBrush[]>(blender, "aImageBrush")[1], plain.aInput[1]);
+            blender.noises(freq, 2, 1, offsets, amplitudes, 1, new Point(1, 1), 0, false, Black, White, target);
+            blender.noises(freq, 2, 1, offsets, amplitudes, false, false, Black, White, target);
+            Assert.Same(Inside.Field<ImageBrush[]>(blender, "aImageBrush")[1], ((NoiseBlenderEffect)element.Effect).aInput[1]);
+
+            ImageBrush x = new ImageBrush(), y = new ImageBrush(), z = new ImageBrush();
+            Vector3d[] mult = { new Vector3d(1, 1, 1), new Vector3d(2, 2, 2) };
+            Vector3d[] origins = { new Vector3d(0, 0, 0), new Vector3d(0, 0, 0) };
+            blender.improvedNoises(x, y, z, 2, 1, mult, origins, amplitudes, false, Black, White, target);
+            blender.improvedNoises(x, y, z, 2, 1, mult, origins, amplitudes, 1, new Vector3d(1, 1, 1), 0, Black, White, target);
+            NoiseBlenderCosineEffect3D cosine = Assert.IsType<NoiseBlenderCosineEffect3D>(element.Effect);
+            Assert.Same(x, cosine.xPlane);
+            Assert.Same(Inside.Field<ImageBrush[]>(blender, "aImageBrush")[1], cosine.aInput[1]);
+        }
+
+        [Fact, Trait("Job", "15")]
+        public void TileableNoiseDrawsItsBaseTileAndPicksTheEffectForTheTiledAxes()
+        {
+            PerlinNoise2DClass noise = new PerlinNoise2DClass(5);
+            Rectangle element = new Rectangle();
+            noise.customUIElement = element;
+            TileableEffect[] effects = Inside.Field<TileableEffect[]>(noise, "aTileableEffect");
+
+            noise.tileableNoise(new Size(0.5, 0.5), new Size(0, 0), false, true, false, new WriteableBitmap(64, 32));
+            TileableEffect effect = Assert.IsType<TileableEffect>(element.Effect);
+            Assert.Same(effects[(int)TileableEffect.state.standardX], effect);
+            Assert.Equal(64, ((WriteableBitmap)((ImageBrush)effect.input1).ImageSource).PixelWidth);
+
+            // The shifted layers lie one period (256 / 0.5) less the new width away: 412 pixels,
+            // 206 noise units.
+            noise.tileableNoise(new Size(0.5, 0.5), new Size(0, 0), true, new WriteableBitmap(100, 100));
+            Assert.Same(effects[(int)TileableEffect.state.standardAbs], element.Effect);
+            Assert.Equal(100, ((WriteableBitmap)((ImageBrush)effects[7].input1).ImageSource).PixelWidth);
+            Assert.Equal(206 + 4096, Inside.Field<PerlinNoiseShaderEffect[]>(noise, "aPerlinNoiseShaderEffect")[2].offset.Width, 9);
+        }
+
+        [Fact, Trait("Job", "15")]
+        public void TileableNoise2DHandsItsPeriodToTheShader()
+        {
+            PerlinNoiseShader.ImprovedNoise2D.Noise2D noise = new PerlinNoiseShader.ImprovedNoise2D.Noise2D(3);
+            Rectangle element = new Rectangle();
+            noise.customUIElement = element;
+            noise.singleNoise(new Size(0.01, 0.01), new iSize(64, 16), new Size(0, 0), 1, false, Black, White, new WriteableBitmap(32, 32));
+            Noise2DEffect effect = Assert.IsType<Noise2DEffect>(element.Effect);
+            Assert.Equal(new iSize(64, 16), effect.tile);
+            Assert.Equal(0.25, ((Size)effect.GetValue(Noise2DEffect.tileProperty)).Width);
+            Assert.Equal(1.0 / 16, ((Size)effect.GetValue(Noise2DEffect.tile2Property)).Height);
+            // Before a tile is set the shader gets the whole lattice, period 256.
+            Noise2DEffect unset = new Noise2DEffect(Noise2DEffect.KindOf.standardTileable);
+            Assert.Equal(1, ((Size)unset.GetValue(Noise2DEffect.tileProperty)).Width);
+            Assert.Equal(1.0 / 256, ((Size)unset.GetValue(Noise2DEffect.tile2Property)).Width);
+        }
+
+        [Fact, Trait("Job", "15")]
+        public void DisplacementScaleFollowsTheSourceWidthAndANullSourceClearsIt()
+        {
+            XDisplacementMapEffect effect = new XDisplacementMapEffect(false);
+            effect.scale = 10;
+            effect.sourceImage = new WriteableBitmap(510, 10);
+            Assert.Equal(5, effect.scale, 5);
+            effect.sourceImage = null;
+            Assert.Null(((ImageBrush)effect.GetValue(XDisplacementMapEffect.sourceImageProperty)).ImageSource);
         }
 
         [Fact, Trait("Job", "16")]

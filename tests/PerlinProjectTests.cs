@@ -79,6 +79,24 @@ namespace Tests
             Assert.Equal(m.m02, Field<SphereMappingEffect[]>("aSphereMappingEffect")[2].rotMatrix.m02);
         }
 
+        [Fact, Trait("Job", "10")]
+        public void ReleasingTheButtonKeepsTheTurnTheDragShowed()
+        {
+            host.Run("select TabControl1 2");
+            host.Run("down LayoutRoot 320 240");
+            host.Run("move LayoutRoot 330 240");
+            host.Run("up LayoutRoot 330 240");
+            // A click without a move turns nothing.
+            host.Run("down LayoutRoot 320 240");
+            host.Run("up LayoutRoot 320 240");
+            host.Run("down LayoutRoot 320 240");
+            host.Run("move LayoutRoot 330 240");
+            // Two drags of 10 pixels turn 20 degrees.
+            Matrix3d m = Field<SphereMappingEffect[]>("aSphereMappingEffect")[2].rotMatrix;
+            Assert.Equal(Math.Cos(20 * Math.PI / 180), m.m00, 9);
+            Assert.Equal(m.m00, Field<Matrix3d[]>("aSavedMatrix")[2].m00, 9);
+        }
+
         [Fact, Trait("Job", "11")]
         public void LightCheckBoxSwitchesTheSphereEffect()
         {

@@ -101,5 +101,15 @@ namespace Tests
             host.Run("key Q");
             Assert.NotEqual(moved, pixels);
         }
+
+        [Fact, Trait("Job", "13")]
+        public void KeysWhileTheMapsAreComputedMoveTheCameraTheLandscapeIsDrawnFrom()
+        {
+            host.Run("frames 1");
+            Assert.Equal("key Q", host.Run("key Q"));
+            host.Run("frames 4");
+            Assert.Equal(12, Inside.Field<int>(host.RootVisual, "hp"));
+            Assert.Equal("myImage: Image image 600x400 Visibility=Visible", host.Run("show myImage"));
+        }
     }
 }

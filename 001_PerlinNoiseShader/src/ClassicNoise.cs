@@ -71,10 +71,10 @@ namespace PerlinNoiseShader
         // 3D dependency texture noise
         public double noise(double x, double y, double z)
         {
-            // Plain truncation rather than fastfloor, so negative coordinates step the wrong way.
-            int X = (int)x;
-            int Y = (int)y;
-            int Z = (int)z;
+            // fastfloor, as in the 2D noise, so negative coordinates get the cell below them.
+            int X = fastfloor(x);
+            int Y = fastfloor(y);
+            int Z = fastfloor(z);
 
             x -= X;
             y -= Y;

@@ -782,7 +782,7 @@ namespace PerlinNoiseShader
                 int len = palette.Pixels.Length - index;
 
                 Buffer.BlockCopy(palette.Pixels, index * 4, block.Pixels, 0, len * 4);
-                Buffer.BlockCopy(palette.Pixels, 0, block.Pixels, (index + len) * 4, (256 - len) * 4);
+                Buffer.BlockCopy(palette.Pixels, 0, block.Pixels, len * 4, (256 - len) * 4);
 
             }
         }
@@ -1214,14 +1214,14 @@ namespace PerlinNoiseShader
                         {
                             double factor = Math.Pow(2, i);
 
-                            if (aFireOffset1[i].Width > 15515.151515151514 / factor)
+                            if (aFireOffset2[i].Width > 15515.151515151514 / factor)
                             {
-                                aFireOffset1[i].Width -= 15515.151515151514 / factor;
+                                aFireOffset2[i].Width -= 15515.151515151514 / factor;
                             }
 
-                            if (aFireOffset1[i].Height > 15515.151515151514 / factor)
+                            if (aFireOffset2[i].Height > 15515.151515151514 / factor)
                             {
-                                aFireOffset1[i].Height -= 15515.151515151514 / factor;
+                                aFireOffset2[i].Height -= 15515.151515151514 / factor;
                             }
                         }
 

@@ -317,8 +317,7 @@ namespace PerlinProject
 
         private void UserControl_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            // Now we need to recompute the new rotation matrix
-            aSavedMatrix[currentSelected] = oMatrix3d.mult(aSavedMatrix[currentSelected]);
+            // Each move has already folded its step into the saved matrix, so the drag just ends.
             mouseClicked = -1;
         }
 

@@ -171,6 +171,9 @@ namespace VoxelSpacing
 
         private void drawLandscape()
         {
+            // Keys pressed while the maps are computed only change the camera; the landscape is
+            // first drawn with it in step 3.
+            if (oWriteableBitmap == null) return;
             Array.Clear(oWriteableBitmap.Pixels, 0, oWriteableBitmap.Pixels.Length);
             int scale = 150;
             int scale2 = scale << 8;

@@ -72,8 +72,7 @@ namespace PerlinNoiseShader.ColorMap
                 {
                     count = aColorMapBitmap.Length;
                     // Only 1 to 4 maps have a matching shader file; other counts leave the
-                    // previous state untouched, and the rebind below may then index past the old
-                    // arrays.
+                    // previous shader and maps in place.
                     if ((count > 0) && (count <= 4))
                     {
                         // With 3 maps this loads ColorMapShader3.ps.
@@ -133,7 +132,7 @@ namespace PerlinNoiseShader.ColorMap
                 }
                 // Same count as before: the registrations and brushes are reused and only images
                 // and scales are refreshed.
-                if (count > 0)
+                if ((count > 0) && (count <= 4))
                 {
                     for (k = 1; k <= count; k++)
                     {

@@ -79,8 +79,7 @@ namespace PerlinNoiseShader.DisplacementMapFilter
             set
             {
                 ImageBrush oSourceImage = new ImageBrush();
-                // A null value throws on the PixelWidth read below, after the brush has already
-                // been set.
+                // A null value sets a brush with no image and keeps the scale constant.
                 sourceBitmap = value;
 
                 oSourceImage.ImageSource = sourceBitmap;
@@ -89,10 +88,13 @@ namespace PerlinNoiseShader.DisplacementMapFilter
 
                 // Renormalises the stored scale, because the factor depends on the new source
                 // dimensions.
-                Size s = new Size();
-                s.Width = 255.0 * oScaleXY.Width / sourceBitmap.PixelWidth;
-                s.Height = 255.0 * oScaleXY.Height / sourceBitmap.PixelHeight;
-                SetValue(scaleXYProperty, s);
+                if (sourceBitmap != null)
+                {
+                    Size s = new Size();
+                    s.Width = 255.0 * oScaleXY.Width / sourceBitmap.PixelWidth;
+                    s.Height = 255.0 * oScaleXY.Height / sourceBitmap.PixelHeight;
+                    SetValue(scaleXYProperty, s);
+                }
 
             }
             get

@@ -67,8 +67,11 @@ namespace PerlinNoiseShader.DisplacementMapFilter
                 sourceBitmapBrush.ImageSource = sourceBitmap;
                 SetValue(sourceImageProperty, sourceBitmapBrush);
                 // Recalculated here because the conversion depends on the source width.
-                float fTempScale = 255.0f * fScale / sourceBitmap.PixelWidth;
-                SetValue(scaleProperty, fTempScale);
+                if (sourceBitmap != null)
+                {
+                    float fTempScale = 255.0f * fScale / sourceBitmap.PixelWidth;
+                    SetValue(scaleProperty, fTempScale);
+                }
             }
         }
 

@@ -141,16 +141,15 @@ namespace PerlinNoiseShader.ImprovedNoise2D
         }
 
         /// <summary>
-        /// Reading returns 1/tile, which is not the period that was set: setting 16 stores 16/256 =
-        /// 0.0625, and reading gives 1/0.0625 = 16 only before the iSize clamp, which then limits
-        /// it to 2..256.
+        /// Reading gives back the period that was set: setting 64 stores 64/256 = 0.25, and reading
+        /// gives 256 * 0.25 = 64.
         /// </summary>
         public iSize tile
         {
             get { 
                 Size temp = (Size)GetValue(tileProperty);
-                temp.Width = 1.0 / temp.Width;
-                temp.Height = 1.0 / temp.Height;
+                temp.Width = 256.0 * temp.Width;
+                temp.Height = 256.0 * temp.Height;
                 return new iSize(temp);
                 }
 
@@ -208,14 +207,14 @@ namespace PerlinNoiseShader.ImprovedNoise2D
         new PropertyMetadata(Color.FromArgb(255, 255, 255, 255), PixelShaderConstantCallback(4)));
 
         /// <summary>
-        /// Default 256 is the raw lattice size, unlike what the tile setter writes, so tile and
-        /// tile2 hold these raw values until the setter runs.
+        /// The defaults are what the tile setter writes for the whole 256 lattice: 256/256 and
+        /// 1/256.
         /// </summary>
         public static readonly DependencyProperty tileProperty = DependencyProperty.Register("tile", typeof(Size), typeof(Noise2DEffect),
-        new PropertyMetadata(new Size(256, 256), PixelShaderConstantCallback(5)));
+        new PropertyMetadata(new Size(1, 1), PixelShaderConstantCallback(5)));
 
         public static readonly DependencyProperty tile2Property = DependencyProperty.Register("tile2", typeof(Size), typeof(Noise2DEffect),
-        new PropertyMetadata(new Size(256, 256), PixelShaderConstantCallback(6)));
+        new PropertyMetadata(new Size(1.0 / 256, 1.0 / 256), PixelShaderConstantCallback(6)));
 
         public static readonly DependencyProperty grad1Property =
         RegisterPixelShaderSamplerProperty("grad1", typeof(Noise2DEffect), 0);

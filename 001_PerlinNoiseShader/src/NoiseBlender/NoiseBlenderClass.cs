@@ -363,10 +363,10 @@ namespace PerlinNoiseShader.NoiseBlender
 
             // The cosine path keeps its own effect in oNoiseBlenderCosineEffect. It shares
             // aWriteableBitmap and aImageBrush with the plain blend, so whichever path ran last
-            // owns those buffers.
+            // owns those buffers; clearing the plain count makes the plain blend rebuild its own.
             if ((octaves != octavesCos) || loadup)
             {
-                this.octaves = octaves;
+                this.octaves = -1;
                 oNoiseBlenderCosineEffect = new NoiseBlenderCosineEffect(octaves - 1);
                 aWriteableBitmap = new WriteableBitmap[octaves];
                 aImageBrush = new ImageBrush[octaves];
@@ -436,7 +436,7 @@ namespace PerlinNoiseShader.NoiseBlender
 
             if ((octaves != octavesCos) || loadup)
             {
-                this.octaves = octaves;
+                this.octaves = -1;
                 oNoiseBlenderCosineEffect = new NoiseBlenderCosineEffect(octaves - 1);
                 aWriteableBitmap = new WriteableBitmap[octaves];
                 aImageBrush = new ImageBrush[octaves];
@@ -825,7 +825,7 @@ namespace PerlinNoiseShader.NoiseBlender
 
             if (octaves != octavesCos || loadup)
             {
-                this.octaves = octaves;
+                this.octaves = -1;
                 oNoiseBlenderCosineEffect = new NoiseBlenderCosineEffect(octaves - 1);
                 aWriteableBitmap = new WriteableBitmap[octaves];
                 aImageBrush = new ImageBrush[octaves];
@@ -883,7 +883,7 @@ namespace PerlinNoiseShader.NoiseBlender
 
             if (octaves != octavesCos || loadup)
             {
-                this.octaves = octaves;
+                this.octaves = -1;
                 oNoiseBlenderCosineEffect = new NoiseBlenderCosineEffect(octaves - 1);
                 aWriteableBitmap = new WriteableBitmap[octaves];
                 aImageBrush = new ImageBrush[octaves];
@@ -1183,7 +1183,7 @@ namespace PerlinNoiseShader.NoiseBlender
 
             if ((octaves != octavesCos) || loadup)
             {
-                this.octaves = octaves;
+                this.octaves = -1;
                 oNoiseBlenderCosineEffect = new NoiseBlenderCosineEffect(octaves - 1);
                 aWriteableBitmap = new WriteableBitmap[octaves];
                 aImageBrush = new ImageBrush[octaves];
@@ -1402,7 +1402,7 @@ namespace PerlinNoiseShader.NoiseBlender
 
             if ((octaves != octavesCos) || loadup)
             {
-                this.octaves = octaves;
+                this.octaves = -1;
                 oNoiseBlenderCosineEffect = new NoiseBlenderCosineEffect(octaves - 1);
                 aWriteableBitmap = new WriteableBitmap[octaves];
                 aImageBrush = new ImageBrush[octaves];
@@ -1629,7 +1629,7 @@ namespace PerlinNoiseShader.NoiseBlender
 
             if ((octaves != octavesCos) || loadup)
             {
-                this.octaves = octaves;
+                this.octaves = -1;
                 oNoiseBlenderCosineEffect = new NoiseBlenderCosineEffect(octaves - 1);
                 aWriteableBitmap = new WriteableBitmap[octaves];
                 aImageBrush = new ImageBrush[octaves];
@@ -1864,12 +1864,12 @@ namespace PerlinNoiseShader.NoiseBlender
 
             int i;
 
-            // This path compares against octaves, like the plain blends. Because the two paths
-            // share that counter and the buffers, switching between them with the same count and
-            // size keeps the existing buffers.
-            if ((octaves != this.octaves) || loadup)
+            // Like the 2D cosine paths this checks octavesCos, which stays -1, so it rebuilds its
+            // effect and the shared buffers on every call and clears the plain count so the plain
+            // blends rebuild theirs.
+            if ((octaves != octavesCos) || loadup)
             {
-                this.octaves = octaves;
+                this.octaves = -1;
                 oNoiseBlenderCosineEffect3D = new NoiseBlenderCosineEffect3D(octaves - 1);
                 aWriteableBitmap = new WriteableBitmap[octaves];
                 aImageBrush = new ImageBrush[octaves];
@@ -1879,9 +1879,7 @@ namespace PerlinNoiseShader.NoiseBlender
                     aImageBrush[i] = new ImageBrush();
                     aImageBrush[i].ImageSource = aWriteableBitmap[i];
                 }
-                // The planes are handed to the effect only when it is rebuilt. Later calls that
-                // pass different planes with the same octave count and size keep using the earlier
-                // ones in the effect.
+                // The planes are handed to the effect each time it is rebuilt.
                 oNoiseBlenderCosineEffect3D.xPlane = xPlane;
                 oNoiseBlenderCosineEffect3D.yPlane = yPlane;
                 oNoiseBlenderCosineEffect3D.zPlane = zPlane;

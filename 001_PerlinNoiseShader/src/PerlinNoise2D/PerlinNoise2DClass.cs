@@ -82,10 +82,11 @@ namespace PerlinNoiseShader.PerlinNoise2D {
 			WriteableBitmap pixelBitmap2 = new WriteableBitmap( 256, 1 );
 			for( int i = 0; i < 256; i++ ) {
 				// Each raw component falls in -255..255 before it is normalised to unit length. If
-				// both are zero, d is 0 and the division yields NaN.
+				// both are zero, the gradient is taken as (1, 0).
 				int x = (oRandom.Next() % 511) - 255;
 				int y = (oRandom.Next() % 511) - 255;
 				double d = Math.Sqrt( x * x + y * y );
+				if( d == 0 ) { x = 1; d = 1; }
 				double x2 = x / d;
 				double y2 = y / d;
 
@@ -392,8 +393,6 @@ namespace PerlinNoiseShader.PerlinNoise2D {
 			}
 
 			Size drawSize = new Size( oWriteableBitmap.PixelWidth, oWriteableBitmap.PixelHeight );
-			// oImageBrush1 is never refilled in this method, so it relies on an earlier
-			// singleTileableNoise call having drawn the base tile.
 			if( !thisSize.Equals( drawSize ) || oWriteableBitmap1 == null )
 			{
 				oWriteableBitmap1 = new WriteableBitmap( oWriteableBitmap.PixelWidth, oWriteableBitmap.PixelHeight );
@@ -401,6 +400,12 @@ namespace PerlinNoiseShader.PerlinNoise2D {
 				oWriteableBitmap3 = new WriteableBitmap( oWriteableBitmap.PixelWidth, oWriteableBitmap.PixelHeight );
 				oWriteableBitmap4 = new WriteableBitmap( oWriteableBitmap.PixelWidth, oWriteableBitmap.PixelHeight );
 			}
+
+			// Base tile at zero offset, drawn first as in singleTileableNoise, which also sets
+			// thisSize to the new size before the shifts are worked out.
+			noise( freqXY, new Size( 0, 0 ), false, oWriteableBitmap1 );
+			oImageBrush1.ImageSource = oWriteableBitmap1;
+			TileableEffect.state tileState = TileableEffect.state.standard;
 
 			double thisXOffset = -thisSize.Width;
 			while( thisXOffset < 0 ) {
@@ -412,16 +417,19 @@ namespace PerlinNoiseShader.PerlinNoise2D {
 			}
 
 			if( tileableX ) {
+				tileState = absolute ? TileableEffect.state.standardAbsX : TileableEffect.state.standardX;
 				noise( freqXY, new Size( thisXOffset, 0 ), false, oWriteableBitmap2 );
 				oImageBrush2.ImageSource = oWriteableBitmap2;
 			}
 
 			if( tileableY ) {
+				tileState = absolute ? TileableEffect.state.standardAbsY : TileableEffect.state.standardY;
 				noise( freqXY, new Size( 0, thisYOffset ), false, oWriteableBitmap3 );
 				oImageBrush3.ImageSource = oWriteableBitmap3;
 			}
 
 			if( tileableX && tileableY ) {
+				tileState = absolute ? TileableEffect.state.standardAbs : TileableEffect.state.standard;
 				noise( freqXY, new Size( thisXOffset, thisYOffset ), false, oWriteableBitmap4 );
 				oImageBrush4.ImageSource = oWriteableBitmap4;
 			}
@@ -433,8 +441,8 @@ namespace PerlinNoiseShader.PerlinNoise2D {
 				offset.Height -= thisSize.Height;
 			}
 
-			// Fixed indices 2 and 3 select the standard variants whichever axes are tiled.
-			TileableEffect psEffect = absolute ? aTileableEffect[3] : aTileableEffect[2];
+			// As in singleTileableNoise, the tile state's value is its index.
+			TileableEffect psEffect = aTileableEffect[(int)tileState];
 			iUIElement.Effect = psEffect;
 			psEffect.input1 = oImageBrush1;
 			if( tileableX ) {
