@@ -182,22 +182,22 @@ namespace PerlinNoiseShader
             // generate perm dependency texture
             WriteableBitmap biPerm = new WriteableBitmap(256, 256);
 
-            // Linear pixel index; the outer loop is the row, so pixel t5 = 256 * t + t2.
-            int t5 = 0;
-            for (int t = 0; t < 256; t++)
+            // Linear pixel index; the outer loop is the row, so pixel = 256 * z + y.
+            int pixel = 0;
+            for (int z = 0; z < 256; z++)
             {
-                for (int t2 = 0; t2 < 256; t2++)
+                for (int y = 0; y < 256; y++)
                 {
 
-                    // perm[t + 1] reaches 256 when t is 255, still inside the 512 entries.
-                    int p3 = (perm[t2 + perm[t]]);
-                    int p2 = (perm[t2 + perm[t+1]]);
-                    int p4 = (perm[t2 + 1 + perm[t]]);
-                    int p6 = (perm[t2 + 1 + perm[t+1]]);
+                    // perm[z + 1] reaches 256 when z is 255, still inside the 512 entries.
+                    int A = (perm[y + perm[z]]);
+                    int C = (perm[y + perm[z+1]]);
+                    int B = (perm[y + 1 + perm[z]]);
+                    int D = (perm[y + 1 + perm[z+1]]);
 
                     // store permutation texture
-                    biPerm.Pixels[t5] = (p6 << 24) | (p3 << 16) | ( p2) | (p4 << 8);
-                    t5++;
+                    biPerm.Pixels[pixel] = (D << 24) | (A << 16) | ( C) | (B << 8);
+                    pixel++;
                 }
             }
             // update bitmap

@@ -436,9 +436,9 @@ namespace PerlinNoiseShader
                 double Y = i / 178.0;
                 double myTeta = Math.Asin(1 - Y * 2);
 
-                double f81 = (0.5 - myTeta / Math.PI - Y) * 178 + i;
+                double latitudeRow = (0.5 - myTeta / Math.PI - Y) * 178 + i;
 
-                double value = f81 * 0.256 + 80;
+                double value = latitudeRow * 0.256 + 80;
 
                 double costeta = Math.Cos(myTeta);
 
@@ -458,8 +458,8 @@ namespace PerlinNoiseShader
                     }
                     else
                     {
-                        double f8a = (myfi / Math.PI - X);
-                        z = (f8a * 178 + j) * 0.256 + 80;
+                        double longitudeShift = (myfi / Math.PI - X);
+                        z = (longitudeShift * 178 + j) * 0.256 + 80;
                     }
 
                     globeMap1.Pixels[p] = this.convertDoubleToInt(z);
@@ -570,15 +570,15 @@ namespace PerlinNoiseShader
 
             gradientRectangle.Fill = lgb;
 
-            WriteableBitmap tt = new WriteableBitmap(300, 1);
+            WriteableBitmap gradientBitmap = new WriteableBitmap(300, 1);
 
-            tt.Render(gradientRectangle, null);
-            tt.Invalidate();
+            gradientBitmap.Render(gradientRectangle, null);
+            gradientBitmap.Invalidate();
 
             DisplacementMapFilter.YDisplacementMapEffect oEffect = new DisplacementMapFilter.YDisplacementMapEffect(false);
 
             oEffect.displacementImage = noiseBitmap1;
-            oEffect.sourceImage = tt;
+            oEffect.sourceImage = gradientBitmap;
             oEffect.scale = 0.5f;
 
             drawRectangle1.Width = 300;
@@ -698,15 +698,15 @@ namespace PerlinNoiseShader
 
             gradientRectangle.Fill = lgb;
 
-            WriteableBitmap tt = new WriteableBitmap(300, 1);
+            WriteableBitmap gradientBitmap = new WriteableBitmap(300, 1);
 
-            tt.Render(gradientRectangle, null);
-            tt.Invalidate();
+            gradientBitmap.Render(gradientRectangle, null);
+            gradientBitmap.Invalidate();
 
             DisplacementMapFilter.YDisplacementMapEffect oEffect = new DisplacementMapFilter.YDisplacementMapEffect(false);
 
             oEffect.displacementImage = noiseBitmap2;
-            oEffect.sourceImage = tt;
+            oEffect.sourceImage = gradientBitmap;
             oEffect.scale = 0.5f;
 
             drawRectangle2.Width = 300;
@@ -797,11 +797,11 @@ namespace PerlinNoiseShader
 
             backgroundMap = new WriteableBitmap(300, 300);
 
-            Rectangle gra = new Rectangle();
+            Rectangle gradientRectangle = new Rectangle();
 
             // Palette is 1024 pixels wide, and paletteIndex selects a 256-wide window from it.
-            gra.Width = 256 * 4;
-            gra.Height = 1;
+            gradientRectangle.Width = 256 * 4;
+            gradientRectangle.Height = 1;
 
 
             LinearGradientBrush lgb = new LinearGradientBrush();
@@ -851,10 +851,10 @@ namespace PerlinNoiseShader
             gs.Color = Color.FromArgb(255, 255, 0, 0);
             lgb.GradientStops.Add(gs);
 
-            gra.Fill = lgb;
+            gradientRectangle.Fill = lgb;
 
 
-            colorMap = new WriteableBitmap(gra, null);
+            colorMap = new WriteableBitmap(gradientRectangle, null);
 
             currentMap = new WriteableBitmap(256, 1);
 
@@ -902,8 +902,8 @@ namespace PerlinNoiseShader
             backgroundMap.Invalidate();
 
             // Lens radius 70, so diameter 140.
-            double factor1 = 70;
-            diameter = (int)factor1 * 2;
+            double radius = 70;
+            diameter = (int)radius * 2;
             double inverColor = 2;
             double b = 0.7;
             double power = 0.5;
@@ -914,11 +914,11 @@ namespace PerlinNoiseShader
 
             for (int y = 0; y < diameter; y++)
             {
-                double dy = (y - factor1) / factor1;
+                double dy = (y - radius) / radius;
 
                 for (int x = 0; x < diameter; x++)
                 {
-                    double dx = (x - factor1) / factor1;
+                    double dx = (x - radius) / radius;
 
                     // power 0.5 makes the exponent 2, so r is the squared distance squared.
                     // Example: at half radius r = 0.0625, which keeps the centre flatter than a
@@ -930,8 +930,8 @@ namespace PerlinNoiseShader
                         // Displacement is stored around 128 in red (x) and green (y). Centre: dx=0
                         // gives 128, no shift. At the edge: 70*(0.85-1) = -10.5, which rounds to
                         // -10, giving 118.
-                        int xx = (int)Math.Round(factor1 * dx * ((b * r + 1) / inverColor - 1)) + 128;
-                        int yy = (int)Math.Round(factor1 * dy * ((b * r + 1) / inverColor - 1)) + 128;
+                        int xx = (int)Math.Round(radius * dx * ((b * r + 1) / inverColor - 1)) + 128;
+                        int yy = (int)Math.Round(radius * dy * ((b * r + 1) / inverColor - 1)) + 128;
 
                         lens.Pixels[p] = unchecked((int)(0xff000000) | (xx << 16) | (yy << 8));
                     }
@@ -973,9 +973,9 @@ namespace PerlinNoiseShader
 
             EllipseGeometry geoClip = new EllipseGeometry();
 
-            geoClip.Center = new Point(factor1, factor1);
-            geoClip.RadiusX = factor1;
-            geoClip.RadiusY = factor1;
+            geoClip.Center = new Point(radius, radius);
+            geoClip.RadiusX = radius;
+            geoClip.RadiusY = radius;
             drawEllipse.Clip = geoClip;
 
 

@@ -117,9 +117,9 @@ namespace PerlinNoiseShader.ImprovedNoise {
             // The fill colour only gives the effect pixels to run on; the prep shader writes its
             // output from pArray.
             tempRectangle.Fill = new SolidColorBrush(Color.FromArgb(255, 255, 0, 0));
-            PrepImprovedNoiseEffect oPrepergb = new PrepImprovedNoiseEffect();
-            tempRectangle.Effect = oPrepergb;
-            oPrepergb.pArray = oPBrush;
+            PrepImprovedNoiseEffect oPrepImprovedNoiseEffect = new PrepImprovedNoiseEffect();
+            tempRectangle.Effect = oPrepImprovedNoiseEffect;
+            oPrepImprovedNoiseEffect.pArray = oPBrush;
             oPrepBitmap = new WriteableBitmap(256, 256);
             oPrepBrush = new ImageBrush();
             // Bakes the prep shader once into a 256x256 bitmap, so later noise calls sample a

@@ -13,10 +13,10 @@ namespace PerlinNoiseShader.ImprovedNoise
     {
         public PrepTileableNoiseEffect()
         {
-            Uri kestur = new Uri("/PerlinNoiseShader;component/ImprovedNoise/PrepTileableNoise.ps", UriKind.Relative);
+            Uri uri = new Uri("/PerlinNoiseShader;component/ImprovedNoise/PrepTileableNoise.ps", UriKind.Relative);
             
             // add shader
-            this.PixelShader = new PixelShader() { UriSource = kestur };
+            this.PixelShader = new PixelShader() { UriSource = uri };
 
             // Sends the defaults (tile 256, tile2 1/256) to the shader before any property is set.
             UpdateShaderValue(pArrayProperty);

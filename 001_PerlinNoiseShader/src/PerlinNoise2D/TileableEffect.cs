@@ -70,8 +70,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
-                    Uri kestur1 = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable.ps", UriKind.Relative);
-                    this.PixelShader = new PixelShader() { UriSource = kestur1 };
+                    Uri oUriSingle = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable.ps", UriKind.Relative);
+                    this.PixelShader = new PixelShader() { UriSource = oUriSingle };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -95,8 +95,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
-                    Uri kestur1X = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableX.ps", UriKind.Relative);
-                    this.PixelShader = new PixelShader() { UriSource = kestur1X };
+                    Uri oUriSingleX = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableX.ps", UriKind.Relative);
+                    this.PixelShader = new PixelShader() { UriSource = oUriSingleX };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -116,8 +116,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
-                    Uri kestur1Y = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableY.ps", UriKind.Relative);
-                    this.PixelShader = new PixelShader() { UriSource = kestur1Y };
+                    Uri oUriSingleY = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableY.ps", UriKind.Relative);
+                    this.PixelShader = new PixelShader() { UriSource = oUriSingleY };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -137,8 +137,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
-                    Uri kestur1Abs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableAbs.ps", UriKind.Relative);
-                    this.PixelShader = new PixelShader() { UriSource = kestur1Abs };
+                    Uri oUriSingleAbs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableAbs.ps", UriKind.Relative);
+                    this.PixelShader = new PixelShader() { UriSource = oUriSingleAbs };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -161,8 +161,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
-                    Uri kestur1XAbs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableXAbs.ps", UriKind.Relative);
-                    this.PixelShader = new PixelShader() { UriSource = kestur1XAbs };
+                    Uri oUriSingleAbsX = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableXAbs.ps", UriKind.Relative);
+                    this.PixelShader = new PixelShader() { UriSource = oUriSingleAbsX };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -181,8 +181,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
-                    Uri kestur1YAbs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableYAbs.ps", UriKind.Relative);
-                    this.PixelShader = new PixelShader() { UriSource = kestur1YAbs };
+                    Uri oUriSingleAbsY = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableYAbs.ps", UriKind.Relative);
+                    this.PixelShader = new PixelShader() { UriSource = oUriSingleAbsY };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -196,10 +196,10 @@ namespace PerlinNoiseShader.PerlinNoise2D
 
                 // standard opaque
                 case state.standard:
-                    Uri kestur = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2.ps", UriKind.Relative);
+                    Uri oUriStandard = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2.ps", UriKind.Relative);
 
                     // add shader
-                    this.PixelShader = new PixelShader() { UriSource = kestur };
+                    this.PixelShader = new PixelShader() { UriSource = oUriStandard };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -211,10 +211,10 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     break;
 
                 case state.standardX:
-                    Uri kesturX = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2X.ps", UriKind.Relative);
+                    Uri oUriStandardX = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2X.ps", UriKind.Relative);
 
                     // add shader
-                    this.PixelShader = new PixelShader() { UriSource = kesturX };
+                    this.PixelShader = new PixelShader() { UriSource = oUriStandardX };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -225,10 +225,10 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     break;
 
                 case state.standardY:
-                    Uri kesturY = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2Y.ps", UriKind.Relative);
+                    Uri oUriStandardY = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2Y.ps", UriKind.Relative);
 
                     // add shader
-                    this.PixelShader = new PixelShader() { UriSource = kesturY };
+                    this.PixelShader = new PixelShader() { UriSource = oUriStandardY };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -240,10 +240,10 @@ namespace PerlinNoiseShader.PerlinNoise2D
 
 
                 case state.standardAbs:
-                    Uri kesturAbs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2Abs.ps", UriKind.Relative);
+                    Uri oUriStandardAbs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2Abs.ps", UriKind.Relative);
 
                     // add shader
-                    this.PixelShader = new PixelShader() { UriSource = kesturAbs };
+                    this.PixelShader = new PixelShader() { UriSource = oUriStandardAbs };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -255,10 +255,10 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     break;
 
                 case state.standardAbsX:
-                    Uri kesturXAbs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2XAbs.ps", UriKind.Relative);
+                    Uri oUriStandardAbsX = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2XAbs.ps", UriKind.Relative);
 
                     // add shader
-                    this.PixelShader = new PixelShader() { UriSource = kesturXAbs };
+                    this.PixelShader = new PixelShader() { UriSource = oUriStandardAbsX };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
@@ -268,10 +268,10 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     break;
 
                 case state.standardAbsY:
-                    Uri kesturYAbs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2YAbs.ps", UriKind.Relative);
+                    Uri oUriStandardAbsY = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable2YAbs.ps", UriKind.Relative);
 
                     // add shader
-                    this.PixelShader = new PixelShader() { UriSource = kesturYAbs };
+                    this.PixelShader = new PixelShader() { UriSource = oUriStandardAbsY };
 
                     // force effect update
                     this.UpdateShaderValue(input1Property);
