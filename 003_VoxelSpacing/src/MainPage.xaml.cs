@@ -254,7 +254,7 @@ namespace VoxelSpacing
                         // Beyond a depth of 145, alpha fades linearly as 400 minus the depth,
                         // which gives a distance fog. This stays positive only because the loop
                         // stops at a depth of HEIGHT (400).
-                        if (topPixel > 145) { pixelColor &= 0x00FFFFFF; pixelColor= ((400 - topPixel) << 24) | pixelColor; }
+                        if (topPixel > 145) { pixelColor &= 0x00FFFFFF; pixelColor= ((HEIGHT - topPixel) << 24) | pixelColor; }
 
                         color2Use = 255 - color2Use + hp;
 

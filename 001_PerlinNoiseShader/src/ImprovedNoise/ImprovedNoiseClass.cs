@@ -33,7 +33,7 @@ namespace PerlinNoiseShader.ImprovedNoise {
                 aImprovedNoiseShaderEffect3D[i] = new ImprovedNoiseShaderEffect3D((ImprovedNoiseShaderEffect3D.state)i);
             }
             reInitialize(random);
-            aImprovedNoiseShaderEffect3D[4] =new ImprovedNoiseShaderEffect3D(ImprovedNoiseShaderEffect3D.state.addStandardAbs);
+            aImprovedNoiseShaderEffect3D[(int)ImprovedNoiseShaderEffect3D.state.addStandardAbs] =new ImprovedNoiseShaderEffect3D(ImprovedNoiseShaderEffect3D.state.addStandardAbs);
 
         }
         private ImprovedNoiseShaderEffect[] aImprovedNoiseShaderEffect;
@@ -360,7 +360,7 @@ namespace PerlinNoiseShader.ImprovedNoise {
                 }
             }
             
-            ImprovedNoiseShaderEffect3D oImprovedNoiseShaderEffect3D = aImprovedNoiseShaderEffect3D[4];
+            ImprovedNoiseShaderEffect3D oImprovedNoiseShaderEffect3D = aImprovedNoiseShaderEffect3D[(int)ImprovedNoiseShaderEffect3D.state.addStandardAbs];
 
             
             iUIElement.Effect = oImprovedNoiseShaderEffect3D;

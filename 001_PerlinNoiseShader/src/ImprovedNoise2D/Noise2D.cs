@@ -139,7 +139,7 @@ namespace PerlinNoiseShader.ImprovedNoise2D
             }
             #endregion
             // Index 0 is plain noise and index 1 is absolute noise.
-            Noise2DEffect oNoise2DEffect = absolute ? aNoise2DEffect[1] : aNoise2DEffect[0];
+            Noise2DEffect oNoise2DEffect = absolute ? aNoise2DEffect[(int)Noise2DEffect.KindOf.singleAbs] : aNoise2DEffect[(int)Noise2DEffect.KindOf.single];
 
             iUIElement.Effect = oNoise2DEffect;
             // Plain noise is halved, probably because the signed range is remapped around mid-grey
@@ -171,7 +171,7 @@ namespace PerlinNoiseShader.ImprovedNoise2D
             }
             #endregion
             // The tiled variants use the combined grad table instead of the grad1 and grad2 pair.
-            Noise2DEffect oNoise2DEffect = absolute ? aNoise2DEffect[3] : aNoise2DEffect[2];
+            Noise2DEffect oNoise2DEffect = absolute ? aNoise2DEffect[(int)Noise2DEffect.KindOf.singleAbsTileable] : aNoise2DEffect[(int)Noise2DEffect.KindOf.singleTileable];
 
             iUIElement.Effect = oNoise2DEffect;
             oNoise2DEffect.amplitude = absolute ? amplitude : 0.5f * amplitude;
@@ -196,7 +196,7 @@ namespace PerlinNoiseShader.ImprovedNoise2D
             }
             #endregion
             // Indices 4 and 5 take no amplitude or colours, unlike the singleNoise variants.
-            Noise2DEffect oNoise2DEffect = absolute ? aNoise2DEffect[5] : aNoise2DEffect[4];
+            Noise2DEffect oNoise2DEffect = absolute ? aNoise2DEffect[(int)Noise2DEffect.KindOf.standardAbs] : aNoise2DEffect[(int)Noise2DEffect.KindOf.standard];
             iUIElement.Effect = oNoise2DEffect;
 
             oNoise2DEffect.size = new Size(freq.Width * thisSize.Width, freq.Height * thisSize.Height);
@@ -217,7 +217,7 @@ namespace PerlinNoiseShader.ImprovedNoise2D
                     createRectangle();
             }
             #endregion
-            Noise2DEffect oNoise2DEffect = absolute ? aNoise2DEffect[7] : aNoise2DEffect[6];
+            Noise2DEffect oNoise2DEffect = absolute ? aNoise2DEffect[(int)Noise2DEffect.KindOf.standardAbsTileable] : aNoise2DEffect[(int)Noise2DEffect.KindOf.standardTileable];
             iUIElement.Effect = oNoise2DEffect;
 
             oNoise2DEffect.size = new Size(freq.Width * thisSize.Width, freq.Height * thisSize.Height);

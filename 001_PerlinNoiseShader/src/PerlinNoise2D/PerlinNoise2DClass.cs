@@ -201,7 +201,7 @@ namespace PerlinNoiseShader.PerlinNoise2D {
 				}
 			}
 
-			PerlinNoiseShaderEffect psEffect = absolute ? aPerlinNoiseShaderEffect[1] : aPerlinNoiseShaderEffect[0];
+			PerlinNoiseShaderEffect psEffect = absolute ? aPerlinNoiseShaderEffect[(int)PerlinNoiseShaderEffect.state.singleAbs] : aPerlinNoiseShaderEffect[(int)PerlinNoiseShaderEffect.state.single];
 			iUIElement.Effect = psEffect;
 			psEffect.g2Array = oPrepBrush;
 			psEffect.g2Array2 = oPrepBrush2;
@@ -243,7 +243,7 @@ namespace PerlinNoiseShader.PerlinNoise2D {
 				}
 			}
 
-			PerlinNoiseShaderEffect psEffect = absolute ? aPerlinNoiseShaderEffect[3] : aPerlinNoiseShaderEffect[2];
+			PerlinNoiseShaderEffect psEffect = absolute ? aPerlinNoiseShaderEffect[(int)PerlinNoiseShaderEffect.state.standardAbs] : aPerlinNoiseShaderEffect[(int)PerlinNoiseShaderEffect.state.standard];
 			iUIElement.Effect = psEffect;
 			psEffect.g2Array = oPrepBrush;
 			psEffect.g2Array2 = oPrepBrush2;

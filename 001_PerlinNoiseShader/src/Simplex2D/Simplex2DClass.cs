@@ -128,7 +128,7 @@ namespace PerlinNoiseShader.Simplex2D
                 if (oDrawRectangle != null)
                     createRectangle();
             }
-            Simplex2DShaderEffect oSimplex2DShaderEffect = absolute ? aSimplex2DShaderEffect[1] : aSimplex2DShaderEffect[0];
+            Simplex2DShaderEffect oSimplex2DShaderEffect = absolute ? aSimplex2DShaderEffect[(int)Simplex2DShaderEffect.state.singleAbs] : aSimplex2DShaderEffect[(int)Simplex2DShaderEffect.state.single];
             iUIElement.Effect = oSimplex2DShaderEffect;
             // Signed noise is halved, presumably to keep its -1..1 range within the colour span.
             oSimplex2DShaderEffect.amplitude = absolute ? amplitude : (amplitude * 0.5f);
@@ -157,7 +157,7 @@ namespace PerlinNoiseShader.Simplex2D
                 if (oDrawRectangle != null)
                     createRectangle();
             }
-            Simplex2DShaderEffect oSimplex2DShaderEffect = absolute ? aSimplex2DShaderEffect[3] : aSimplex2DShaderEffect[2];
+            Simplex2DShaderEffect oSimplex2DShaderEffect = absolute ? aSimplex2DShaderEffect[(int)Simplex2DShaderEffect.state.standardAbs] : aSimplex2DShaderEffect[(int)Simplex2DShaderEffect.state.standard];
             iUIElement.Effect = oSimplex2DShaderEffect;
             oSimplex2DShaderEffect.size = new System.Windows.Size(freqXY.Width * thisSize.Width, freqXY.Height * thisSize.Height);
             oSimplex2DShaderEffect.offset = new System.Windows.Size(offset.Width * freqXY.Width, offset.Height * freqXY.Height);
