@@ -963,8 +963,6 @@ namespace PerlinNoiseShader
             oEffect1.scaleXY = new Size(1, 1);
             oEffect1.sourceImage = areaMap;
 
-            WriteableBitmap areaMap1 = new WriteableBitmap(diameter, diameter);
-
             drawEllipse.Fill = new SolidColorBrush(Color.FromArgb(255, 255, 0, 0));
 
             drawEllipse.Width = diameter;

@@ -159,7 +159,7 @@ namespace VoxelSpacing
             // is 400. The columns then span -400 to 400 in steps of 800/599.
             double sintheta = Math.Tan(hfov2 * Math.PI / 180.0) * DEPTH;
             double sintheta0 = -sintheta;
-            double inc = (2.0 * sintheta) / (double)(WIDTH - 1);
+            double inc = (2.0 * sintheta) / (WIDTH - 1);
             for (int i = 0; i < WIDTH; ++i)
             {
                 double angle = Math.Atan2(sintheta0, DEPTH);

@@ -103,28 +103,28 @@ namespace PerlinNoiseShader.ColorMap
                                 sizeProperty = DependencyProperty.Register("size", typeof(float), typeof(ColorMapEffect), new PropertyMetadata((float)1, PixelShaderConstantCallback(0)));
                                 UpdateShaderValue(sizeProperty);
                                 // A 256-pixel map gives 255 / 256 ≈ 0.996.
-                                SetValue(sizeProperty, (float)(255f / ((BitmapSource)aColorMapBitmap[0]).PixelWidth));
+                                SetValue(sizeProperty, 255f / aColorMapBitmap[0].PixelWidth);
                                 break;
                             case 2:
                                 sizeProperty = DependencyProperty.Register("size", typeof(System.Windows.Size), typeof(ColorMapEffect), new PropertyMetadata(new System.Windows.Size(), PixelShaderConstantCallback(0)));
                                 UpdateShaderValue(sizeProperty);
-                                SetValue(sizeProperty, new System.Windows.Size(255.0 / ((BitmapSource)aColorMapBitmap[0]).PixelWidth, 255.0 / ((BitmapSource)aColorMapBitmap[1]).PixelWidth));
+                                SetValue(sizeProperty, new System.Windows.Size(255.0 / aColorMapBitmap[0].PixelWidth, 255.0 / aColorMapBitmap[1].PixelWidth));
                                 break;
                             case 3:
                                 sizeProperty = DependencyProperty.Register("size", typeof(System.Windows.Size), typeof(ColorMapEffect), new PropertyMetadata(new System.Windows.Size(), PixelShaderConstantCallback(0)));
                                 size2Property = DependencyProperty.Register("size2", typeof(float), typeof(ColorMapEffect), new PropertyMetadata((float)1, PixelShaderConstantCallback(1)));
                                 UpdateShaderValue(sizeProperty);
                                 UpdateShaderValue(size2Property);
-                                SetValue(sizeProperty, new System.Windows.Size(255.0 / ((BitmapSource)aColorMapBitmap[0]).PixelWidth, 255.0 / ((BitmapSource)aColorMapBitmap[1]).PixelWidth));
-                                SetValue(size2Property, (float)(255.0 / ((BitmapSource)aColorMapBitmap[2]).PixelWidth));
+                                SetValue(sizeProperty, new System.Windows.Size(255.0 / aColorMapBitmap[0].PixelWidth, 255.0 / aColorMapBitmap[1].PixelWidth));
+                                SetValue(size2Property, (float)(255.0 / aColorMapBitmap[2].PixelWidth));
                                 break;
                             case 4:
                                 sizeProperty = DependencyProperty.Register("size", typeof(System.Windows.Size), typeof(ColorMapEffect), new PropertyMetadata(new System.Windows.Size(), PixelShaderConstantCallback(0)));
                                 size2Property = DependencyProperty.Register("size2", typeof(System.Windows.Size), typeof(ColorMapEffect), new PropertyMetadata(new System.Windows.Size(), PixelShaderConstantCallback(1)));
                                 UpdateShaderValue(sizeProperty);
                                 UpdateShaderValue(size2Property);
-                                SetValue(sizeProperty, new System.Windows.Size(255.0 / ((BitmapSource)aColorMapBitmap[0]).PixelWidth, 255.0 / ((BitmapSource)aColorMapBitmap[1]).PixelWidth));
-                                SetValue(size2Property, new System.Windows.Size(255.0 / ((BitmapSource)aColorMapBitmap[2]).PixelWidth, 255.0 / ((BitmapSource)aColorMapBitmap[3]).PixelWidth));
+                                SetValue(sizeProperty, new System.Windows.Size(255.0 / aColorMapBitmap[0].PixelWidth, 255.0 / aColorMapBitmap[1].PixelWidth));
+                                SetValue(size2Property, new System.Windows.Size(255.0 / aColorMapBitmap[2].PixelWidth, 255.0 / aColorMapBitmap[3].PixelWidth));
                                 break;
                         }
                         return;
@@ -142,18 +142,18 @@ namespace PerlinNoiseShader.ColorMap
                     switch (count)
                     {
                         case 1:
-                            SetValue(sizeProperty, (float)(255f / ((BitmapSource)aColorMapBitmap[0]).PixelWidth));
+                            SetValue(sizeProperty, 255f / aColorMapBitmap[0].PixelWidth);
                             break;
                         case 2:
-                            SetValue(sizeProperty, new System.Windows.Size((255.0) / ((BitmapSource)aColorMapBitmap[0]).PixelWidth, (255.0) / ((BitmapSource)aColorMapBitmap[1]).PixelWidth));
+                            SetValue(sizeProperty, new System.Windows.Size((255.0) / aColorMapBitmap[0].PixelWidth, (255.0) / aColorMapBitmap[1].PixelWidth));
                             break;
                         case 3:
-                            SetValue(sizeProperty, new System.Windows.Size((255.0) / ((BitmapSource)aColorMapBitmap[0]).PixelWidth, (255.0) / ((BitmapSource)aColorMapBitmap[1]).PixelWidth));
-                            SetValue(size2Property, (float)((255.0) / ((BitmapSource)aColorMapBitmap[2]).PixelWidth));
+                            SetValue(sizeProperty, new System.Windows.Size((255.0) / aColorMapBitmap[0].PixelWidth, (255.0) / aColorMapBitmap[1].PixelWidth));
+                            SetValue(size2Property, (float)((255.0) / aColorMapBitmap[2].PixelWidth));
                             break;
                         case 4:
-                            SetValue(sizeProperty, new System.Windows.Size((255.0) / ((BitmapSource)aColorMapBitmap[0]).PixelWidth, (255.0) / ((BitmapSource)aColorMapBitmap[1]).PixelWidth));
-                            SetValue(size2Property, new System.Windows.Size((255.0) / ((BitmapSource)aColorMapBitmap[2]).PixelWidth, (255.0) / ((BitmapSource)aColorMapBitmap[3]).PixelWidth));
+                            SetValue(sizeProperty, new System.Windows.Size((255.0) / aColorMapBitmap[0].PixelWidth, (255.0) / aColorMapBitmap[1].PixelWidth));
+                            SetValue(size2Property, new System.Windows.Size((255.0) / aColorMapBitmap[2].PixelWidth, (255.0) / aColorMapBitmap[3].PixelWidth));
                             break;
                     }
                 }

@@ -60,8 +60,7 @@ namespace PerlinNoiseShader.DisplacementMapFilter
                 {
                     // Normalises by source width: scale 10 on a 510-pixel-wide image gives
                     // 255*10/510 = 5.
-                    float s = 255 * fScale / sourceBitmap.PixelWidth;
-                    SetValue(scaleProperty, s);
+                    SetValue(scaleProperty, 255 * fScale / sourceBitmap.PixelWidth);
                 }
             }
         }
@@ -108,8 +107,7 @@ namespace PerlinNoiseShader.DisplacementMapFilter
                 // constant.
                 if (sourceBitmap != null)
                 {
-                    float s = 255 * fScale / sourceBitmap.PixelWidth;
-                    SetValue(scaleProperty, s);
+                    SetValue(scaleProperty, 255 * fScale / sourceBitmap.PixelWidth);
                 }
             }
         }

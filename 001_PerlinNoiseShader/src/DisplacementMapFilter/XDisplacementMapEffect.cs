@@ -49,8 +49,7 @@ namespace PerlinNoiseShader.DisplacementMapFilter
                 {
                     // Converts a pixel shift into texture units for a channel byte of 0..255; a
                     // scale of 1 on a 255-pixel-wide source gives 1.0.
-                    float fTempScale = 255.0f * fScale / sourceBitmap.PixelWidth;
-                    SetValue(scaleProperty, fTempScale);
+                    SetValue(scaleProperty, 255.0f * fScale / sourceBitmap.PixelWidth);
                 }
             }
         }
@@ -69,8 +68,7 @@ namespace PerlinNoiseShader.DisplacementMapFilter
                 // Recalculated here because the conversion depends on the source width.
                 if (sourceBitmap != null)
                 {
-                    float fTempScale = 255.0f * fScale / sourceBitmap.PixelWidth;
-                    SetValue(scaleProperty, fTempScale);
+                    SetValue(scaleProperty, 255.0f * fScale / sourceBitmap.PixelWidth);
                 }
             }
         }

@@ -49,10 +49,9 @@ namespace PerlinNoiseShader.DisplacementMapFilter {
                     // Converts a pixel scale into the shader's normalised units: an 8-bit map
                     // value of 255 times scale over the width. For example, scale 10 on a 255px
                     // source gives 10.
-                    float _Scale = 255 * fScale / sourceBitmap.PixelWidth;
                     // If no source bitmap is set yet, only fScale is stored; the sourceImage
                     // setter applies it later.
-                    SetValue(scaleProperty, _Scale);
+                    SetValue(scaleProperty, 255 * fScale / sourceBitmap.PixelWidth);
                 }
             }
         }
@@ -69,8 +68,7 @@ namespace PerlinNoiseShader.DisplacementMapFilter {
                 myBrush.ImageSource = sourceBitmap;
                 SetValue(sourceImageProperty, myBrush);
                 if (sourceBitmap != null) {
-                    float _Scale = 255 * fScale / sourceBitmap.PixelWidth;
-                    SetValue(scaleProperty, _Scale);
+                    SetValue(scaleProperty, 255 * fScale / sourceBitmap.PixelWidth);
                 }
 
             }

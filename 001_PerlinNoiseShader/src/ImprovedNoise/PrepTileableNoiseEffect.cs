@@ -44,11 +44,11 @@ namespace PerlinNoiseShader.ImprovedNoise
         {
             set
             {
-                double twidth = ((double)value.Width / (256.0));
-                double theight = ((double)value.Height / 256.0);
+                double twidth = (value.Width / (256.0));
+                double theight = (value.Height / 256.0);
                 // A zero width or height makes the reciprocal infinite.
-                double tile2width = (256.0) / (double)value.Width;
-                double tile2height = (256.0) / (double)value.Height;
+                double tile2width = (256.0) / value.Width;
+                double tile2height = (256.0) / value.Height;
 
                 SetValue(tileProperty, new Size(twidth,theight));
                 SetValue(tile2Property, new Size(tile2width,tile2height));

@@ -70,7 +70,7 @@ namespace PerlinNoiseShader.ImprovedNoise2D
                 u += 2;
                 v += 2;
                 // Alpha is forced to 255, and blue stays 0.
-                oTempWriteableBitmap.Pixels[i] = (int)(0xff << 24 | u << 16 | v << 8);
+                oTempWriteableBitmap.Pixels[i] = 0xff << 24 | u << 16 | v << 8;
             }
             oTempWriteableBitmap.Invalidate();
             oGBrush.ImageSource = oTempWriteableBitmap;

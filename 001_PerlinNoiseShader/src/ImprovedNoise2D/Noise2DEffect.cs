@@ -282,7 +282,7 @@ namespace PerlinNoiseShader.ImprovedNoise2D
             if (obj == null) { return false; }
 
             iSize p = obj as iSize;
-            if ((System.Object)p == null)
+            if (p == null)
             {
                 return false;
             }

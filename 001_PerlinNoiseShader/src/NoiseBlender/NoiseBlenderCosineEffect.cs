@@ -111,9 +111,8 @@ namespace PerlinNoiseShader.NoiseBlender
             // The assigned array needs at least index+1 elements; extra elements are ignored.
             set
             {
-                Brush[] tmp = value;
                 for (int i = 0; i <= index; ++i)
-                    SetValue(aInputProperty[i], tmp[i]);
+                    SetValue(aInputProperty[i], value[i]);
             }
 
         }
@@ -132,11 +131,9 @@ namespace PerlinNoiseShader.NoiseBlender
             // Same length rule as aInput: at least index+1 values are read.
             set
             {
-                float[] tmp = value;
                 for (int i = 0; i <= index; ++i)
                 {
-                    float val = tmp[i];
-                    SetValue(aAmplitudeProperty[i], val);
+                    SetValue(aAmplitudeProperty[i], value[i]);
                 }
             }
 

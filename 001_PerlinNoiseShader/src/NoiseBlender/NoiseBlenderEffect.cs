@@ -78,10 +78,9 @@ namespace PerlinNoiseShader.NoiseBlender
             set
             {
                 // The array must have at least index + 1 items, or indexing it throws.
-                Brush[] arr = value;
                 for (int i = 0; i <= index; i++)
                 {
-                    SetValue(aInputProperty[i], arr[i]);
+                    SetValue(aInputProperty[i], value[i]);
                 }
             }
         }
@@ -101,13 +100,11 @@ namespace PerlinNoiseShader.NoiseBlender
             }
             set
             {
-                float[] arr = value;
                 for (int i = 0; i <= index; i++)
                 {
                     // Halved before storage for the non absolute shader; the absolute shader takes
                     // the value unchanged.
-                    float temp = absolute ? arr[i] : (arr[i] * .5f);
-                    SetValue(aAmplitudeProperty[i], temp);
+                    SetValue(aAmplitudeProperty[i], absolute ? value[i] : (value[i] * .5f));
                 }
             }
         }
@@ -284,10 +281,9 @@ namespace PerlinNoiseShader.NoiseBlender
             }
             set
             {
-                Brush[] arr = value;
                 for (int i = 0; i <= index; i++)
                 {
-                    SetValue(aInputProperty[i], arr[i]);
+                    SetValue(aInputProperty[i], value[i]);
                 }
             }
         }
@@ -317,16 +313,13 @@ namespace PerlinNoiseShader.NoiseBlender
             {
                 // The array must hold index + 1 values; a shorter one throws when the pairs are
                 // read.
-                float[] arr = value;
                 for (int i = 0; i < (index + 1) / 2; i++)
                 {
-                    Point temp = new Point(arr[2 * i], arr[2 * i + 1]);
-                    SetValue(aAmplitudeProperty[i], temp);
+                    SetValue(aAmplitudeProperty[i], new Point(value[2 * i], value[2 * i + 1]));
                 }
                 if ((index & 1) == 0)
                 {
-                    float temp = arr[index];
-                    SetValue(aAmplitudeProperty[index / 2], temp);
+                    SetValue(aAmplitudeProperty[index / 2], value[index]);
                 }
             }
         }

@@ -66,8 +66,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
                     // set default properties
                     amplitudeProperty = DependencyProperty.Register("amplitude", typeof(float), typeof(TileableEffect), new PropertyMetadata((float)1.0, PixelShaderConstantCallback(2)));
                     // Default gradient runs from opaque black in c1 to opaque white in c2.
-                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0x00, (byte)0x00, (byte)0x00), PixelShaderConstantCallback(3)));
-                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
+                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0x00, 0x00, 0x00), PixelShaderConstantCallback(3)));
+                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
                     Uri oUriSingle = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileable.ps", UriKind.Relative);
@@ -91,8 +91,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
 
                     // set default properties
                     amplitudeProperty = DependencyProperty.Register("amplitude", typeof(float), typeof(TileableEffect), new PropertyMetadata((float)1.0, PixelShaderConstantCallback(2)));
-                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0x00, (byte)0x00, (byte)0x00), PixelShaderConstantCallback(3)));
-                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
+                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0x00, 0x00, 0x00), PixelShaderConstantCallback(3)));
+                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
                     Uri oUriSingleX = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableX.ps", UriKind.Relative);
@@ -112,8 +112,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
 
                     // set default properties
                     amplitudeProperty = DependencyProperty.Register("amplitude", typeof(float), typeof(TileableEffect), new PropertyMetadata((float)1.0, PixelShaderConstantCallback(2)));
-                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0x00, (byte)0x00, (byte)0x00), PixelShaderConstantCallback(3)));
-                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
+                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0x00, 0x00, 0x00), PixelShaderConstantCallback(3)));
+                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
                     Uri oUriSingleY = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableY.ps", UriKind.Relative);
@@ -133,8 +133,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
 
                     // set default properties
                     amplitudeProperty = DependencyProperty.Register("amplitude", typeof(float), typeof(TileableEffect), new PropertyMetadata((float)1.0, PixelShaderConstantCallback(2)));
-                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0x00, (byte)0x00, (byte)0x00), PixelShaderConstantCallback(3)));
-                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
+                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0x00, 0x00, 0x00), PixelShaderConstantCallback(3)));
+                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
                     Uri oUriSingleAbs = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableAbs.ps", UriKind.Relative);
@@ -157,8 +157,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
 
                     // set default properties
                     amplitudeProperty = DependencyProperty.Register("amplitude", typeof(float), typeof(TileableEffect), new PropertyMetadata((float)1.0, PixelShaderConstantCallback(2)));
-                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0x00, (byte)0x00, (byte)0x00), PixelShaderConstantCallback(3)));
-                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
+                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0x00, 0x00, 0x00), PixelShaderConstantCallback(3)));
+                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
                     Uri oUriSingleAbsX = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableXAbs.ps", UriKind.Relative);
@@ -177,8 +177,8 @@ namespace PerlinNoiseShader.PerlinNoise2D
 
                     // set default properties
                     amplitudeProperty = DependencyProperty.Register("amplitude", typeof(float), typeof(TileableEffect), new PropertyMetadata((float)1.0, PixelShaderConstantCallback(2)));
-                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0x00, (byte)0x00, (byte)0x00), PixelShaderConstantCallback(3)));
-                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb((byte)0xFF, (byte)0xFF, (byte)0xFF, (byte)0xFF), PixelShaderConstantCallback(4)));
+                    c1Property = DependencyProperty.Register("c1", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0x00, 0x00, 0x00), PixelShaderConstantCallback(3)));
+                    c2Property = DependencyProperty.Register("c2", typeof(Color), typeof(TileableEffect), new PropertyMetadata(Color.FromArgb(0xFF, 0xFF, 0xFF, 0xFF), PixelShaderConstantCallback(4)));
 
                     // add shader
                     Uri oUriSingleAbsY = new Uri("/PerlinNoiseShader;component/PerlinNoise2D/makeTileableYAbs.ps", UriKind.Relative);

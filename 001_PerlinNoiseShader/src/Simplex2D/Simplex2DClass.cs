@@ -85,7 +85,7 @@ namespace PerlinNoiseShader.Simplex2D
             oGi02GradEffect.pArray = oPImageBrush;
             oGi02GradEffect.gi1GradArray = oGi1GradImageBrush;
             oImage.Effect = oGi02GradEffect;
-            oWriteableBitmap.Render(oImage as UIElement, null);
+            oWriteableBitmap.Render(oImage, null);
             oWriteableBitmap.Invalidate();
 
             oGi02GradImageBrush = new ImageBrush();
@@ -120,7 +120,7 @@ namespace PerlinNoiseShader.Simplex2D
         /// </summary>
         public void singleNoise(System.Windows.Size freqXY, System.Windows.Size offset, float amplitude, bool absolute, Color c1, Color c2, WriteableBitmap oWriteableBitmap)
         {
-            System.Windows.Size cSize = new System.Windows.Size((double)oWriteableBitmap.PixelWidth, (double)oWriteableBitmap.PixelHeight);
+            System.Windows.Size cSize = new System.Windows.Size(oWriteableBitmap.PixelWidth, oWriteableBitmap.PixelHeight);
             // The drawing rectangle is rebuilt only when the target size changes.
             if (!thisSize.Equals(cSize))
             {
@@ -150,7 +150,7 @@ namespace PerlinNoiseShader.Simplex2D
         /// </summary>
         public void noise(System.Windows.Size freqXY, System.Windows.Size offset, bool absolute, WriteableBitmap oWriteableBitmap)
         {
-            System.Windows.Size cSize = new System.Windows.Size((double)oWriteableBitmap.PixelWidth, (double)oWriteableBitmap.PixelHeight);
+            System.Windows.Size cSize = new System.Windows.Size(oWriteableBitmap.PixelWidth, oWriteableBitmap.PixelHeight);
             if (!thisSize.Equals(cSize))
             {
                 thisSize = cSize;

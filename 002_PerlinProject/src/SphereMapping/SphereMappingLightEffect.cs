@@ -91,7 +91,7 @@ namespace PerlinProject.SphereMapping
             }
             set
             {
-                Matrix3d oMatrix3d = (Matrix3d)value;
+                Matrix3d oMatrix3d = value;
                 Point oPoint;
                 oPoint = new Point(oMatrix3d.m00, oMatrix3d.m01);
                 SetValue(m00_m01Property, oPoint);
