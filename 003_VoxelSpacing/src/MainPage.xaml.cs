@@ -229,8 +229,8 @@ namespace VoxelSpacing
                     ydist = ((a1 >> 6) * cosmult - (b1 >> 6) * sinmult) >> 4;
 
 					topPixel = ydist >> 16;
-                    // Steps past samples closer than one unit of depth, because line 246 divides
-                    // by ydist >> 8.
+                    // Steps past samples closer than one unit of depth, because the projection below
+                    // divides by ydist >> 8.
                     while (topPixel < 1)
                     {
                         Px += dPx;
