@@ -33,7 +33,7 @@ namespace Tests
             throw new InvalidOperationException("bad \"value\" in C:\\dir");
         }
 
-        [Fact, Trait("Job", "14")]
+        [Fact]
         public void UnhandledErrorsAreReportedToThePage()
         {
             Plugin shader = new Plugin("PerlinNoiseShader");

@@ -24,7 +24,7 @@ namespace Tests
             return ((WriteableBitmap)((ImageBrush)brush).ImageSource).Pixels;
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void PermutationTableIsSeededAndPairsEachEntryWithTheNext()
         {
             int[] p = Pixels(new ImprovedNoiseClass(7).pImageBrush);
@@ -38,7 +38,7 @@ namespace Tests
             }
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void ImprovedNoiseHandsItsGradientTablesAndScaledParametersToTheShader()
         {
             ImprovedNoiseClass noise = new ImprovedNoiseClass(3);
@@ -63,7 +63,7 @@ namespace Tests
             }
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void PerlinNoiseWrapsItsOffsetByThePeriodAndHalvesSignedAmplitude()
         {
             PerlinNoise2DClass noise = new PerlinNoise2DClass(5);
@@ -78,7 +78,7 @@ namespace Tests
             Assert.Equal(0.5f, effect.amplitude);
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void BlenderRejectsBadOctaveCountsAndArrayLengths()
         {
             NoiseBlenderClass blender = new NoiseBlenderClass();
@@ -97,7 +97,7 @@ namespace Tests
             Assert.Equal(-1, blender.currentSeed);
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void BlenderTurbulenceHalvesAmplitudeEachOctaveAndReseedsOnANewSeed()
         {
             NoiseBlenderClass blender = new NoiseBlenderClass();
@@ -121,7 +121,7 @@ namespace Tests
             Assert.IsType<Simplex2DShaderEffect>(element.Effect);
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void PlainAndCosineBlendsOfOneShapeEachBlendTheLayersJustDrawn()
         {
             NoiseBlenderClass blender = new NoiseBlenderClass();
@@ -150,7 +150,7 @@ namespace Tests
             Assert.Same(Inside.Field<ImageBrush[]>(blender, "aImageBrush")[1], cosine.aInput[1]);
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void TileableNoiseDrawsItsBaseTileAndPicksTheEffectForTheTiledAxes()
         {
             PerlinNoise2DClass noise = new PerlinNoise2DClass(5);
@@ -171,7 +171,7 @@ namespace Tests
             Assert.Equal(206 + 4096, Inside.Field<PerlinNoiseShaderEffect[]>(noise, "aPerlinNoiseShaderEffect")[2].offset.Width, 9);
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void TileableNoise2DHandsItsPeriodToTheShader()
         {
             PerlinNoiseShader.ImprovedNoise2D.Noise2D noise = new PerlinNoiseShader.ImprovedNoise2D.Noise2D(3);
@@ -188,7 +188,7 @@ namespace Tests
             Assert.Equal(1.0 / 256, ((Size)unset.GetValue(Noise2DEffect.tile2Property)).Width);
         }
 
-        [Fact, Trait("Job", "15")]
+        [Fact]
         public void DisplacementScaleFollowsTheSourceWidthAndANullSourceClearsIt()
         {
             XDisplacementMapEffect effect = new XDisplacementMapEffect(false);
@@ -199,7 +199,7 @@ namespace Tests
             Assert.Null(((ImageBrush)effect.GetValue(XDisplacementMapEffect.sourceImageProperty)).ImageSource);
         }
 
-        [Fact, Trait("Job", "16")]
+        [Fact]
         public void ClassicNoiseIsZeroOnTheLatticeAndContinuousAcrossCells()
         {
             ClassicNoise noise = new ClassicNoise(11);
@@ -221,7 +221,7 @@ namespace Tests
             Assert.NotEqual(0, noise.noise(2.3, 4.6, 1.2));
         }
 
-        [Fact, Trait("Job", "17")]
+        [Fact]
         public void MatrixRotatesAboutANormalisedAxisAndComposesInOrder()
         {
             Matrix3d z = new Matrix3d();
@@ -245,7 +245,7 @@ namespace Tests
             Assert.Equal(x.m12, x.getMatrix3D().M23);
         }
 
-        [Fact, Trait("Job", "17")]
+        [Fact]
         public void VectorCrossIsRightHandedAndNormaliseGivesUnitLength()
         {
             Vector3d c = new Vector3d(1, 0, 0).cross(new Vector3d(0, 1, 0));

@@ -18,7 +18,7 @@ namespace Tests
             return Inside.Field<T>(host.RootVisual, name);
         }
 
-        [Fact, Trait("Job", "1")]
+        [Fact]
         public void StartSetsTheFrameRateAndBuildsTheCloudsOnLoaded()
         {
             Assert.IsType<PerlinNoiseShader.Page>(host.RootVisual);
@@ -34,7 +34,7 @@ namespace Tests
             Assert.Same(Field<WriteableBitmap>("oDisplacementBitmap1"), effect.displacementImage);
         }
 
-        [Fact, Trait("Job", "2")]
+        [Fact]
         public void CloudsDriftEachFrame()
         {
             Assert.Equal("3 frames", host.Run("frames 3"));
@@ -46,7 +46,7 @@ namespace Tests
             Assert.Equal(3 * 0.04 * 2, z[1], 4);
         }
 
-        [Fact, Trait("Job", "2")]
+        [Fact]
         public void CloudOffsetsWrapAfterOneNoisePeriod()
         {
             Field<Size[]>("aCloudsOffset")[0].Width = 256 / 0.0195 - 1;
@@ -56,7 +56,7 @@ namespace Tests
             Assert.Equal(255.9 + 0.32 - 256, Field<float[]>("aZ1")[3], 3);
         }
 
-        [Fact, Trait("Job", "3")]
+        [Fact]
         public void CoronaAndGlobeAreBuiltOnFirstViewThenAnimate()
         {
             host.Run("select myTabControl 1");
@@ -76,7 +76,7 @@ namespace Tests
             Assert.Equal(3938.461538461538 - 2, Field<Size[]>("aCoronaOffset")[0].Height, 6);
         }
 
-        [Fact, Trait("Job", "4")]
+        [Fact]
         public void FireOneIsBuiltOnFirstViewThenRises()
         {
             host.Run("select myTabControl 2");
@@ -91,7 +91,7 @@ namespace Tests
             Assert.InRange(Field<Size[]>("aFireOffset1")[2].Height, 51.5, 52);
         }
 
-        [Fact, Trait("Job", "5")]
+        [Fact]
         public void FireTwoIsBuiltAndRisesInItsFirstFrame()
         {
             host.Run("select myTabControl 3");
@@ -101,7 +101,7 @@ namespace Tests
             Assert.InRange(Field<Size[]>("aFireOffset2")[0].Width, 49, 51);
         }
 
-        [Fact, Trait("Job", "6")]
+        [Fact]
         public void PlasmaBuildsItsLensThenTurnsThePaletteAndMovesTheLens()
         {
             host.Run("select myTabControl 4");
@@ -121,7 +121,7 @@ namespace Tests
             Assert.Equal(7, Field<TranslateTransform>("lensTranslate").X);
         }
 
-        [Fact, Trait("Job", "6")]
+        [Fact]
         public void PlasmaIsRebuiltByAClickOnItsImageOnly()
         {
             host.Run("select myTabControl 4");
@@ -134,7 +134,7 @@ namespace Tests
             Assert.NotSame(area, Field<WriteableBitmap>("areaMap"));
         }
 
-        [Fact, Trait("Job", "6")]
+        [Fact]
         public void PlasmaLensStaysInsideThePicture()
         {
             host.Run("select myTabControl 4");
@@ -146,7 +146,7 @@ namespace Tests
             }
         }
 
-        [Fact, Trait("Job", "7")]
+        [Fact]
         public void PauseStopsTheAnimationAndPlayRestartsIt()
         {
             Assert.EndsWith("Content=Play Visibility=Visible", host.Run("click playButton"));

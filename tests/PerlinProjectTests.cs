@@ -23,7 +23,7 @@ namespace Tests
             return Field<Ellipse[]>("aEllipse")[i];
         }
 
-        [Fact, Trait("Job", "8")]
+        [Fact]
         public void StartMapsTheSpherePlanesAndBuildsTheLitFirstSphere()
         {
             // Row 220 is the equator and column 0 longitude 0: x = 2 * 0.01325 * 220 = 5.83 and
@@ -42,7 +42,7 @@ namespace Tests
             Assert.Equal(1, lit.rotMatrix.m22);
         }
 
-        [Fact, Trait("Job", "9")]
+        [Fact]
         public void OtherSpheresAreBuiltOnFirstViewAndKept()
         {
             Assert.Null(Inside.Bitmap(host, "myImage4"));
@@ -58,7 +58,7 @@ namespace Tests
             Assert.Same(sphere, Inside.Bitmap(host, "myImage4"));
         }
 
-        [Fact, Trait("Job", "10")]
+        [Fact]
         public void DragTurnsTheSelectedSphereUntilThePointerLeaves()
         {
             host.Run("select TabControl1 2");
@@ -79,7 +79,7 @@ namespace Tests
             Assert.Equal(m.m02, Field<SphereMappingEffect[]>("aSphereMappingEffect")[2].rotMatrix.m02);
         }
 
-        [Fact, Trait("Job", "10")]
+        [Fact]
         public void ReleasingTheButtonKeepsTheTurnTheDragShowed()
         {
             host.Run("select TabControl1 2");
@@ -97,7 +97,7 @@ namespace Tests
             Assert.Equal(m.m00, Field<Matrix3d[]>("aSavedMatrix")[2].m00, 9);
         }
 
-        [Fact, Trait("Job", "11")]
+        [Fact]
         public void LightCheckBoxSwitchesTheSphereEffect()
         {
             Assert.EndsWith("IsChecked=False Visibility=Visible", host.Run("click checkBox1"));

@@ -40,7 +40,7 @@ namespace Tests
             return host.Run("show label1");
         }
 
-        [Fact, Trait("Job", "12")]
+        [Fact]
         public void StartComputesTheMapsFrameByFrameThenDrawsTheLandscape()
         {
             host.Run("frames 1");
@@ -55,7 +55,7 @@ namespace Tests
             Assert.Equal("myImage: Image image 600x400 Visibility=Visible", host.Run("show myImage"));
         }
 
-        [Fact, Trait("Job", "12")]
+        [Fact]
         public void ShadowMapDarkensWhatAHigherColumnHides()
         {
             // Flat ground of height 30 with a wall of 255 along x = 100.
@@ -75,7 +75,7 @@ namespace Tests
             Assert.Equal(unchecked((int)0xFF00001E), landscape.Pixels[399 * 600 + 300]);
         }
 
-        [Fact, Trait("Job", "13")]
+        [Fact]
         public void KeysMoveTheCameraAndChangeTheColourAndTheMap()
         {
             Precompute((x, y) => (x * 3 + y * 5) & 0xFF);
@@ -102,7 +102,7 @@ namespace Tests
             Assert.NotEqual(moved, pixels);
         }
 
-        [Fact, Trait("Job", "13")]
+        [Fact]
         public void KeysWhileTheMapsAreComputedMoveTheCameraTheLandscapeIsDrawnFrom()
         {
             host.Run("frames 1");
