@@ -49,11 +49,11 @@ namespace PerlinNoiseShader
         Ellipse oEllipse = new Ellipse();
         Rectangle oDisplacementRectangle1;
 
-        float[] aZ1 = new float[4];
-        float[] aZ2 = new float[4];
+        float[] aZ1 = new float[octaves1];
+        float[] aZ2 = new float[octaves1];
 
-        Size[] aCoronaOffset = new Size[4];
-        Size[] aCloudsOffset = new Size[4];
+        Size[] aCoronaOffset = new Size[octaves1];
+        Size[] aCloudsOffset = new Size[octaves1];
 
         Rectangle drawRectangle;
 
